@@ -1,0 +1,11 @@
+using VideoBox.Views;
+
+namespace VideoBox;
+
+public partial class MainPage : ContentPage
+{
+    public MainPage()
+    {
+        InitializeComponent();
+    }
+}
