@@ -4,7 +4,6 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Microsoft.UI.Xaml.Data;
 using VideoBox.Classes;
 using System.Net.NetworkInformation;
 

@@ -65,6 +65,7 @@ public partial class App : Application
 					{
 						await ffmpegStream.CopyToAsync(destinationFileStream);
 					}
+					if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(destinationPath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
 				}
 				else
 				{

@@ -185,6 +185,7 @@ public class MainLayout : LayoutComponentBase
             using Stream StreamResource = await FileSystem.OpenAppPackageFileAsync(Globals.FFMPEGEXE);
             using FileStream FileOutput = new FileStream(ffmpg, FileMode.Create, FileAccess.Write);
             await StreamResource.CopyToAsync(FileOutput);
+            if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(ffmpg, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         }
 
     }
