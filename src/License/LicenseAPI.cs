@@ -12,7 +12,7 @@ namespace VideoBox.License;
 public class LicenseAPI
 {
     private HttpClient _client = Globals.Client;
-    private const string BaseCustomerAPI = "https://customerapi.valtevia.com/api/";
+    private readonly string BaseCustomerAPI = Environment.GetEnvironmentVariable("VIDEOBOX_CUSTOMER_API") ?? "https://customerapi.valtevia.com/api/";
 
     public async Task<bool> IsHaveValidLicense()
     {

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Maui.Controls;
 
 namespace Microsoft.AspNetCore.Components.WebView.Maui;
@@ -27,7 +28,7 @@ public class BlazorWebView : View
 
     public IList<RootComponent> RootComponents { get; } = new List<RootComponent>();
 
-    // Serves the page on ASPNETCORE_URLS (default http://localhost:5000) until the application quits.
+    // Serves the page on ASPNETCORE_URLS (default http://localhost:5000) until the application quits or Ctrl+C.
     internal async Task RunAsync(IServiceProvider services, Task quitting)
     {
         var app = WebApplication.Create();
@@ -49,7 +50,7 @@ public class BlazorWebView : View
         manager.Navigate("/");
         ready.SetResult(manager);
 
-        await quitting;
+        await Task.WhenAny(quitting, app.WaitForShutdownAsync());
         await app.StopAsync();
         await manager.DisposeAsync();
     }

@@ -19,6 +19,8 @@ static class TestHost
         Environment.SetEnvironmentVariable("HOME", Home);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Home, ".config")).FullName);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Home, ".local", "share")).FullName);
+        // As the program's start does, before any page renders.
+        App.CopyFfmpegToAppDataFolder().GetAwaiter().GetResult();
     }
 
     // What the console's file picker and file saver read next.

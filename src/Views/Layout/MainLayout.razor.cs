@@ -50,7 +50,7 @@ public class MainLayout : LayoutComponentBase
 
     private async Task CheckLicense()
     {
-        IsVideoBoxActivated = true;
+        IsVideoBoxActivated = await lic.IsHaveValidLicense();
 
     }
 
