@@ -34,6 +34,8 @@ static class TestHost
         return path;
     }
 
+    internal static string Size(string video) => Run("ffprobe", $"-v error -show_entries stream=width,height -of csv=p=0 {video}");
+
     internal static string Run(string program, string arguments)
     {
         using var process = Process.Start(new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true })!;

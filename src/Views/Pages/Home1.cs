@@ -152,7 +152,7 @@ namespace VideoBox.Views.Pages
                     PickerTitle = "Select a Video"
                 };
 
-                await FilePicker.PickAsync(pickOptions);
+                VideoPath = (await FilePicker.PickAsync(pickOptions))?.FullPath ?? VideoPath;
             }
             catch (Exception ex)
             {
