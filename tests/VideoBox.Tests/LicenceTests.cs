@@ -1,5 +1,7 @@
 using System.Diagnostics;
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using VideoBox.License;
 using VideoBox.Views.Layout;
 
@@ -39,7 +41,11 @@ public sealed class LicenceTests : IClassFixture<LicenseServer>, IDisposable
     static string[] Errors(IRenderedComponent<MainLayout> layout) =>
         layout.FindAll("label.error").Select(e => e.TextContent).Where(t => t != "").ToArray();
 
-    static void Click(IRenderedComponent<MainLayout> layout, string text) => layout.FindAll("button").First(b => b.TextContent == text).Click();
+    static Task Click(IRenderedComponent<MainLayout> layout, string text) =>
+        layout.FindAll("button").First(b => b.TextContent == text).ClickAsync(new MouseEventArgs());
+
+    static Task Enter(IRenderedComponent<MainLayout> layout, string placeholder, string value) =>
+        layout.Find($"input[placeholder='{placeholder}']").ChangeAsync(new ChangeEventArgs { Value = value });
 
     [Fact]
     public void Without_a_licence_file_the_activation_modal_covers_the_app()
@@ -63,41 +69,41 @@ public sealed class LicenceTests : IClassFixture<LicenseServer>, IDisposable
     }
 
     [Fact]
-    public void Getting_a_licence_checks_the_fields_then_reports_the_refusal()
+    public async Task Getting_a_licence_checks_the_fields_then_reports_the_refusal()
     {
         var layout = _context.Render<MainLayout>();
 
-        Click(layout, "Get licence");
+        await Click(layout, "Get licence");
         Assert.Equal(["This field is required", "This field is required"], Errors(layout));
 
-        layout.Find("input[placeholder='Enter your name here']").Change("Ann");
-        layout.Find("input[placeholder='Enter your email here']").Change("ann@example");
-        Click(layout, "Get licence");
+        await Enter(layout, "Enter your name here", "Ann");
+        await Enter(layout, "Enter your email here", "ann@example");
+        await Click(layout, "Get licence");
         Assert.Equal(["Please enter valid email."], Errors(layout));
 
-        layout.Find("input[placeholder='Enter your email here']").Change("ann@example.com");
-        Click(layout, "Get licence");
-        layout.WaitForAssertion(() => Assert.Equal(["Something went wrong, please try again.."], Errors(layout)));
+        await Enter(layout, "Enter your email here", "ann@example.com");
+        await Click(layout, "Get licence");
+        Assert.Equal(["Something went wrong, please try again.."], Errors(layout));
         Assert.DoesNotContain("show", layout.FindAll(".modal").First(m => m.TextContent.Contains("Mail Sent Successfully")).ClassName);
     }
 
     [Fact]
-    public void Activating_a_key_checks_it_with_the_server_and_Back_returns_to_the_name_form()
+    public async Task Activating_a_key_checks_it_with_the_server_and_Back_returns_to_the_name_form()
     {
         var layout = _context.Render<MainLayout>();
-        Click(layout, "Enter License");
+        await Click(layout, "Enter License");
         Assert.NotNull(layout.Find("input[placeholder='Enter your license key..']"));
 
-        Click(layout, "Activate License");
+        await Click(layout, "Activate License");
         Assert.Equal(["This field is required"], Errors(layout));
 
-        layout.Find("input[placeholder='Enter your license key..']").Change("VB-1234");
-        Click(layout, "Activate License");
-        layout.WaitForAssertion(() => Assert.Equal([" you have entered incorrect license"], Errors(layout)));
+        await Enter(layout, "Enter your license key..", "VB-1234");
+        await Click(layout, "Activate License");
+        Assert.Equal([" you have entered incorrect license"], Errors(layout));
         Assert.False(File.Exists(LicenceFile));
         Assert.Contains("show d-block", ActivationModal(layout));
 
-        Click(layout, "Back");
+        await Click(layout, "Back");
         Assert.NotNull(layout.Find("input[placeholder='Enter your name here']"));
     }
 }
