@@ -24,21 +24,17 @@ public sealed class HomeTests : IDisposable
 
     public void Dispose() => _context.Dispose();
 
-    Task Click(string text) => _home.FindAll("button").First(b => b.TextContent.Trim() == text).ClickAsync(new MouseEventArgs());
-
     async Task ImportAsync(string answer)
     {
         TestHost.Answer(answer);
-        await Click("Browse");
+        await _home.Click("Browse");
         Assert.Empty(_home.FindAll(".overlay-loading"));
-        await Click("Next");
+        await _home.Click("Next");
     }
 
     string Thumbnail => _home.Find(".thumb-img img").GetAttribute("src")!;
 
     string Frame => _home.Find(".resize-frame").GetAttribute("style")!;
-
-    string Modal(string title) => _home.FindAll(".modal").First(m => m.TextContent.Contains(title)).ClassName!;
 
     async Task DragFrameAsync(int deltaX)
     {
@@ -64,7 +60,7 @@ public sealed class HomeTests : IDisposable
     {
         await _home.FindAll("li.option").First(o => o.TextContent == preset).ClickAsync(new MouseEventArgs());
         TestHost.Answer(answer);
-        await Click("Generate");
+        await _home.Click("Generate");
         return answer;
     }
 
@@ -84,7 +80,7 @@ public sealed class HomeTests : IDisposable
 
         var notAVideo = Path.Combine(TestHost.Home, "notes.mp4");
         File.WriteAllText(notAVideo, "not a video");
-        await Click("Back");
+        await _home.Click("Back");
         await ImportAsync(notAVideo);
         Assert.Equal(Placeholder, Thumbnail);
     }
@@ -92,7 +88,7 @@ public sealed class HomeTests : IDisposable
     [Fact]
     public async Task Editor_sets_preset_colour_zoom_and_frame_position()
     {
-        await Click("Next");
+        await _home.Click("Next");
         Assert.Contains("aspect-ratio: 16/9;", Frame);
 
         await _home.Find(".select-btn").ClickAsync(new MouseEventArgs());
@@ -112,7 +108,7 @@ public sealed class HomeTests : IDisposable
         await _home.Find(".vid-sec").MouseMoveAsync(new MouseEventArgs { ClientX = 900 });
         Assert.Contains("left: 60px;", Frame);
 
-        await Click("Back");
+        await _home.Click("Back");
         Assert.NotEmpty(_home.FindAll("button").Where(b => b.TextContent.Trim() == "Browse"));
     }
 
@@ -130,9 +126,9 @@ public sealed class HomeTests : IDisposable
         AssertColour(Corner(input), Corner(output));
         Assert.True(Utility._ffmpegProcessPercentage > 0);
         Assert.Contains($"width: {Utility._ffmpegProcessPercentage}%;", _home.Find(".pg-fill").GetAttribute("style"));
-        Assert.Contains("show d-block", Modal("Video Created Successfully"));
-        await Click("Okay");
-        Assert.DoesNotContain("show", Modal("Video Created Successfully"));
+        Assert.Contains("show d-block", _home.Modal("Video Created Successfully"));
+        await _home.Click("Okay");
+        Assert.DoesNotContain("show", _home.Modal("Video Created Successfully"));
     }
 
     [Fact]
@@ -164,16 +160,16 @@ public sealed class HomeTests : IDisposable
         Environment.SetEnvironmentVariable("ASPNETCORE_URLS", TestHost.LoopbackUrl());
         var run = Task.Run(() => new Program().Run([]));
         Assert.True(SpinWait.SpinUntil(() => Microsoft.Maui.Controls.Application.Current != null, TimeSpan.FromSeconds(30)));
-        await Click("Next");
+        await _home.Click("Next");
 
-        await Click("Exit");
-        Assert.Contains("show d-block", Modal("Are you sure you want to exit?"));
-        await Click("No");
-        Assert.DoesNotContain("show", Modal("Are you sure you want to exit?"));
+        await _home.Click("Exit");
+        Assert.Contains("show d-block", _home.Modal("Are you sure you want to exit?"));
+        await _home.Click("No");
+        Assert.DoesNotContain("show", _home.Modal("Are you sure you want to exit?"));
         Assert.False(run.IsCompleted);
 
-        await Click("Exit");
-        await Click("Yes");
+        await _home.Click("Exit");
+        await _home.Click("Yes");
         await run.WaitAsync(TimeSpan.FromSeconds(30));
     }
 }

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Bunit;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Web;
 using VideoBox.License;
 using VideoBox.Views.Layout;
 
@@ -41,9 +40,6 @@ public sealed class LicenceTests : IClassFixture<LicenseServer>, IDisposable
     static string[] Errors(IRenderedComponent<MainLayout> layout) =>
         layout.FindAll("label.error").Select(e => e.TextContent).Where(t => t != "").ToArray();
 
-    static Task Click(IRenderedComponent<MainLayout> layout, string text) =>
-        layout.FindAll("button").First(b => b.TextContent == text).ClickAsync(new MouseEventArgs());
-
     static Task Enter(IRenderedComponent<MainLayout> layout, string placeholder, string value) =>
         layout.Find($"input[placeholder='{placeholder}']").ChangeAsync(new ChangeEventArgs { Value = value });
 
@@ -73,37 +69,37 @@ public sealed class LicenceTests : IClassFixture<LicenseServer>, IDisposable
     {
         var layout = _context.Render<MainLayout>();
 
-        await Click(layout, "Get licence");
+        await layout.Click("Get licence");
         Assert.Equal(["This field is required", "This field is required"], Errors(layout));
 
         await Enter(layout, "Enter your name here", "Ann");
         await Enter(layout, "Enter your email here", "ann@example");
-        await Click(layout, "Get licence");
+        await layout.Click("Get licence");
         Assert.Equal(["Please enter valid email."], Errors(layout));
 
         await Enter(layout, "Enter your email here", "ann@example.com");
-        await Click(layout, "Get licence");
+        await layout.Click("Get licence");
         Assert.Equal(["Something went wrong, please try again.."], Errors(layout));
-        Assert.DoesNotContain("show", layout.FindAll(".modal").First(m => m.TextContent.Contains("Mail Sent Successfully")).ClassName);
+        Assert.DoesNotContain("show", layout.Modal("Mail Sent Successfully"));
     }
 
     [Fact]
     public async Task Activating_a_key_checks_it_with_the_server_and_Back_returns_to_the_name_form()
     {
         var layout = _context.Render<MainLayout>();
-        await Click(layout, "Enter License");
+        await layout.Click("Enter License");
         Assert.NotNull(layout.Find("input[placeholder='Enter your license key..']"));
 
-        await Click(layout, "Activate License");
+        await layout.Click("Activate License");
         Assert.Equal(["This field is required"], Errors(layout));
 
         await Enter(layout, "Enter your license key..", "VB-1234");
-        await Click(layout, "Activate License");
+        await layout.Click("Activate License");
         Assert.Equal([" you have entered incorrect license"], Errors(layout));
         Assert.False(File.Exists(LicenceFile));
         Assert.Contains("show d-block", ActivationModal(layout));
 
-        await Click(layout, "Back");
+        await layout.Click("Back");
         Assert.NotNull(layout.Find("input[placeholder='Enter your name here']"));
     }
 }

@@ -2,6 +2,9 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 
 // The console answers, the app-data folders and the encoder's progress are shared by the whole process.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,6 +36,14 @@ static class TestHost
             Run("ffmpeg", $"-v error -y -f lavfi -i testsrc=size={size}:rate=25 -t 3 -pix_fmt yuv420p {path}");
         return path;
     }
+
+    // Clicks the button of that text and waits for its handler to finish.
+    internal static Task Click<T>(this IRenderedComponent<T> page, string text) where T : IComponent =>
+        page.FindAll("button").First(b => b.TextContent.Trim() == text).ClickAsync(new MouseEventArgs());
+
+    // The classes of the modal of that title, "show d-block" while it shows.
+    internal static string Modal<T>(this IRenderedComponent<T> page, string title) where T : IComponent =>
+        page.FindAll(".modal").First(m => m.TextContent.Contains(title)).ClassName!;
 
     internal static string Size(string video) => Run("ffprobe", $"-v error -show_entries stream=width,height -of csv=p=0 {video}");
 
