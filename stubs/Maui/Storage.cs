@@ -51,13 +51,13 @@ public static class FileSystem
     public static Task<Stream> OpenAppPackageFileAsync(string filename) =>
         Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
 
-    internal static string AppFolder(string name) => Directory.CreateDirectory(Path.Combine(
+    static string AppFolder(string name) => Directory.CreateDirectory(Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppDomain.CurrentDomain.FriendlyName, name)).FullName;
 }
 
 public static class Preferences
 {
-    static string FilePath => Path.Combine(FileSystem.AppFolder("Data"), "preferences.json");
+    static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "preferences.json");
 
     public static string Get(string key, string defaultValue) => Load().GetValueOrDefault(key, defaultValue);
 
