@@ -79,7 +79,7 @@ public partial class App : Application
 
 	private static string GetFfmpegResourcePath()
 	{
-		return $"VideoBox.Platforms.Windows.ffmpeg.exe";
+		return OperatingSystem.IsWindows() ? "VideoBox.Platforms.Windows.ffmpeg.exe" : "VideoBox.Platforms.Linux.ffmpeg";
 	}
 
 	private async void ResizeWindows(Window window)
