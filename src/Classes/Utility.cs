@@ -125,7 +125,7 @@ namespace VideoBox.Classes
             return (width, duration);
         }      
 
-        public static void RunFFmpegProcessAsync(string arguments)
+        public static void RunFFmpegProcess(string arguments)
         {    
             using (Process ffmpegProcess = new Process())
             {

@@ -23,6 +23,6 @@ public class UtilityTests
     [Fact]
     public void A_failing_ffmpeg_run_throws()
     {
-        Assert.Throws<Exception>(() => Utility.RunFFmpegProcessAsync($"-y -i \"{Path.Combine(TestHost.Home, "missing.mp4")}\" out.mp4"));
+        Assert.Throws<Exception>(() => Utility.RunFFmpegProcess($"-y -i \"{Path.Combine(TestHost.Home, "missing.mp4")}\" out.mp4"));
     }
 }

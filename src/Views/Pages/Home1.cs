@@ -246,7 +246,7 @@ namespace VideoBox.Views.Pages
 
             try
             {
-                Utility.RunFFmpegProcessAsync($"-y -i \"{VideoPath}\" " +
+                Utility.RunFFmpegProcess($"-y -i \"{VideoPath}\" " +
                 $"-vf \"{test_Scale},{test_Pad}\" \"{mergedOutputPath}\"");
 
                 Console.WriteLine("Video generation completed!");

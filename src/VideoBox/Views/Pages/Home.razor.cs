@@ -218,7 +218,7 @@ namespace VideoBox.Views.Pages
                     {
                         try
                         {
-                            Utility.RunFFmpegProcessAsync(ffmpegArguments);
+                            Utility.RunFFmpegProcess(ffmpegArguments);
                         }
                         catch (Exception ex)
                         {
