@@ -16,7 +16,7 @@ public class Globals
 
     public static readonly string FFMPEGEXE;
 
-    public static string APP_VERSION;
+    public static string APP_TITLE;
 
 
     static Globals()
@@ -26,7 +26,7 @@ public class Globals
         APP_NAME_WITH_VERSION = "VideoBox_2";
         ASSETS = "Assets";
         FFMPEGEXE = "ffmpeg.exe";
-        APP_VERSION = "Video Box";
+        APP_TITLE = "Video Box";
         // Configure HttpClientHandler options
         _clientHandler.UseCookies = true;
         _clientHandler.CookieContainer = new System.Net.CookieContainer ();

@@ -104,7 +104,7 @@ public partial class App : Application
             window.Height = properties[3];
             window.X = properties[0];
             window.Y = properties[1];
-            window.Title = Globals.APP_VERSION;
+            window.Title = Globals.APP_TITLE;
         }
 
         private void Window_SizeChanged(object sender, EventArgs e)
