@@ -201,10 +201,10 @@ namespace VideoBox.Classes
         private static void ParseFFmpegOutput(string data)
         {
             // Regex to extract the time from the output
-            Regex durationRegex = new Regex(@"time=(\d+:\d+:\d+\.\d+)");
-            var durationMatch = durationRegex.Match(data);
+            Regex timeRegex = new Regex(@"time=(\d+:\d+:\d+\.\d+)");
+            var timeMatch = timeRegex.Match(data);
 
-            if (durationMatch.Success)
+            if (timeMatch.Success)
             {
                 TimeSpan? processedDuration = ParseProgress(data);
 
@@ -229,10 +229,8 @@ namespace VideoBox.Classes
                 int minutes = int.Parse(timeMatch.Groups[2].Value);
                 int seconds = int.Parse(timeMatch.Groups[3].Value);
                 int milliseconds = int.Parse(timeMatch.Groups[4].Value) * 10; // Convert hundredths to milliseconds
-                
-                TimeSpan _processedDuration = new TimeSpan(0, hours, minutes, seconds, milliseconds);
 
-                return _processedDuration;               
+                return new TimeSpan(0, hours, minutes, seconds, milliseconds);
             }
 
             return null; // Return null if no match is found
