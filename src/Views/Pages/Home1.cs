@@ -241,13 +241,13 @@ namespace VideoBox.Views.Pages
             string test_Pad = $"pad=608:1080:" +
              $"(ow-iw)/2:(oh-ih)/2:" +
              $"{test_Color}";
-            string mergedOutputPath = Path.Combine(FileSystem.AppDataDirectory,
+            string outputPath = Path.Combine(FileSystem.AppDataDirectory,
                                                  "output_video.mp4");
 
             try
             {
                 Utility.RunFFmpegProcess($"-y -i \"{VideoPath}\" " +
-                $"-vf \"{test_Scale},{test_Pad}\" \"{mergedOutputPath}\"");
+                $"-vf \"{test_Scale},{test_Pad}\" \"{outputPath}\"");
 
                 Console.WriteLine("Video generation completed!");
             }

@@ -69,12 +69,12 @@ namespace VideoBox.Views.Pages
                     StateHasChanged();
                     VideoPath = result.FullPath;
                     string outputThumbnailPath = Path.Combine(FileSystem.CacheDirectory, "thumbnail.jpg");
-                    var resultTumb = Utility.GetVideoThumbnail(VideoPath, outputThumbnailPath);
-                    if (resultTumb.Item1)
+                    var thumbnailResult = Utility.GetVideoThumbnail(VideoPath, outputThumbnailPath);
+                    if (thumbnailResult.Item1)
                     {
-                        VideoWidth = resultTumb.Item2;
-                        var base64Path = Convert.ToBase64String(File.ReadAllBytes(outputThumbnailPath));
-                        ThumbnailPath = "data:image/jpeg;base64," + base64Path;
+                        VideoWidth = thumbnailResult.Item2;
+                        var base64Thumbnail = Convert.ToBase64String(File.ReadAllBytes(outputThumbnailPath));
+                        ThumbnailPath = "data:image/jpeg;base64," + base64Thumbnail;
                     }
                 }
             }
@@ -181,30 +181,30 @@ namespace VideoBox.Views.Pages
                 
                 if (result?.FilePath != null)
                 {
-                    var PerWidth = Utility.GetWidthByPercentage(ZoomLevel, VideoWidth);
-                    double calLeft = 0;
+                    var zoomedWidth = Utility.GetWidthByPercentage(ZoomLevel, VideoWidth);
+                    double cropLeft = 0;
                     var ffmpegArguments = string.Empty;
                     var inputPath = VideoPath?.Replace("\"", string.Empty);
                     var outputPath = result.FilePath.Replace("\"", string.Empty);
                     if (FrameLeft <= 0)
                     {
-                        calLeft = (PerWidth / 2) - (FrameWidth / 2) - Math.Abs(FrameLeft);
+                        cropLeft = (zoomedWidth / 2) - (FrameWidth / 2) - Math.Abs(FrameLeft);
                     }
                     else
                     {
-                        calLeft = (PerWidth / 2) - (FrameWidth / 2) + Math.Abs(FrameLeft);
+                        cropLeft = (zoomedWidth / 2) - (FrameWidth / 2) + Math.Abs(FrameLeft);
                     }
 
-                    if (calLeft >= 0)
+                    if (cropLeft >= 0)
                     {
-                        ffmpegArguments = $"-y -i \"{inputPath}\" -vf \"scale={PerWidth}:-2," +
-                                $"crop={FrameWidth}:min(ih\\,{FrameHeight}):{calLeft}:0," +
+                        ffmpegArguments = $"-y -i \"{inputPath}\" -vf \"scale={zoomedWidth}:-2," +
+                                $"crop={FrameWidth}:min(ih\\,{FrameHeight}):{cropLeft}:0," +
                                 $"pad={FrameWidth}:{FrameHeight}:{0}:0:color={BackgroundColor}\" " +
                                 $"-c:a copy \"{outputPath}\"";
                     }
                     else
                     {
-                        ffmpegArguments = $"-y -i \"{inputPath}\" -vf \"scale={PerWidth}:-2," +
+                        ffmpegArguments = $"-y -i \"{inputPath}\" -vf \"scale={zoomedWidth}:-2," +
                                 $"crop=min(iw\\,{FrameWidth}):min(ih\\,{FrameHeight})," +
                                 $"pad={FrameWidth}:{FrameHeight}:({FrameWidth}-iw)/2:({FrameHeight}-ih)/2:color={BackgroundColor}\" " +
                                 $"-c:a copy \"{outputPath}\"";
