@@ -170,22 +170,22 @@ public class MainLayout : LayoutComponentBase
         }
     }
     #endregion
-    #region BestVideoForCaption
+    #region FFmpeg
     private async Task LoadFiles()
     {
-        string ffmpg = Globals.GetFfmpegPath();
-        if (!File.Exists(ffmpg))
+        string ffmpegPath = Globals.GetFfmpegPath();
+        if (!File.Exists(ffmpegPath))
         {
 
-            string directory = Path.GetDirectoryName(ffmpg);
+            string directory = Path.GetDirectoryName(ffmpegPath);
             if (!Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
             using Stream StreamResource = await FileSystem.OpenAppPackageFileAsync(Globals.FFMPEGEXE);
-            using FileStream FileOutput = new FileStream(ffmpg, FileMode.Create, FileAccess.Write);
+            using FileStream FileOutput = new FileStream(ffmpegPath, FileMode.Create, FileAccess.Write);
             await StreamResource.CopyToAsync(FileOutput);
-            if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(ffmpg, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            if (!OperatingSystem.IsWindows()) File.SetUnixFileMode(ffmpegPath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         }
 
     }
